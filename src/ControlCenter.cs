@@ -52,12 +52,12 @@ public class ControlCenter : MonoBehaviour
     void Update()
     {
         // Back or Escape first pops the state history. With an empty history it quits from the
-        // Book narration state, otherwise it returns narration to Undecided.
+        // book's cover (narration Undecided), otherwise it returns narration to Undecided.
         if (Input.GetKeyDown(KeyCode.Escape)) {
             if (_previousStates.Count > 0) {
                 BackToPreviousState();
             } else {
-                if (NarrationManager.Instance.CurrentState == NarrationManager.NarrationState.Book) {
+                if (NarrationManager.Instance.CurrentState == NarrationManager.NarrationState.Undecided) {
                     Application.Quit();
                 } else {
                     NarrationManager.Instance.CurrentState = NarrationManager.NarrationState.Undecided;

@@ -1,0 +1,10 @@
+public class AppUtil
+{
+    /// <summary>
+    /// A released build asks for e-mail and for shares; it is a setting, true unless turned off.
+    /// </summary>
+    public static bool IsReleased()
+    {
+        return (bool)Settings.IsReleased.Value;
+    }
+}

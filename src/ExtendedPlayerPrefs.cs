@@ -1,0 +1,27 @@
+using UnityEngine;
+
+/// <summary>
+/// The app's access to PlayerPrefs.
+/// </summary>
+public class ExtendedPlayerPrefs
+{
+    public static int GetInt(string key, int defaultValue)
+    {
+        return PlayerPrefs.GetInt(key, defaultValue);
+    }
+
+    public static void SetInt(string key, int value)
+    {
+        PlayerPrefs.SetInt(key, value);
+    }
+
+    public static string GetString(string key, string defaultValue)
+    {
+        return PlayerPrefs.GetString(key, defaultValue);
+    }
+
+    public static void SetString(string key, string value)
+    {
+        PlayerPrefs.SetString(key, value);
+    }
+}
