@@ -176,6 +176,7 @@ public class ControlCenter : MonoBehaviour
         // Enter state
         BookHolder.gameObject.SetActive(true);
         OverlayManager.Instance.Menu.gameObject.SetActive(true);
+        OverlayManager.Instance.SettingsButton.gameObject.SetActive(true);
 
         // Cleared first so that re-entering the state doesn't stack handlers.
         OverlayManager.Instance.BackButton.onClick.RemoveAllListeners();

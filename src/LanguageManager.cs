@@ -24,19 +24,17 @@ public class LanguageManager : MonoBehaviour
     {
         TextAsset rawTypeData = Resources.Load<TextAsset>("Language/language-list");
         LanguageTypeList = GetLanguageTypeListFromRawData(rawTypeData.text);
-        // Every start sets the selection to the default language; with several defaults the last
-        // one wins.
-        foreach (var item in LanguageTypeList)
-        {
-            if (item.IsDefault)
-            {
-                Settings.Local.SelectedLanguage.Value = item.Name;
-            }
-        }
-
+        // Until the reader picks a language, the selection is the default language; with several
+        // defaults the last one wins.
         if (!(bool)Settings.Local.IsLanguageSelected.Value)
         {
-            
+            foreach (var item in LanguageTypeList)
+            {
+                if (item.IsDefault)
+                {
+                    Settings.Local.SelectedLanguage.Value = item.Name;
+                }
+            }
         }
 
         // The strings file is chosen by language name, e.g. a language named "en" loads

@@ -340,7 +340,7 @@ public class LastPageLoader : MonoBehaviour
         yield return new WaitForSeconds(delayTime);
 
         // Reads the PromoSettings class from Parse with the app's request headers.
-        WWW www = new WWW("https://api.parse.com/1/classes/PromoSettings/", null, ServiceManager.API.ParseHeaders);
+        WWW www = new WWW(ServiceManager.API.ParseUrl + "classes/PromoSettings/", null, ServiceManager.API.ParseHeaders);
         yield return www;
 
         if (www.error == null)
