@@ -179,7 +179,9 @@ public class JobTests : AppTest
         Assert.Contains("CoverImage", Screen);
         Do("tap Game", "wait 1", "tap Win");
         Assert.Contains("Title \"You win!\"", Screen);
+        TakeLog();
         Do("tap Restart", "wait 2");
+        Assert.Contains("Control Center state Games", TakeLog());
         Assert.DoesNotContain("PopupGameEnd", Screen);
         Assert.Equal(1, Count(Screen, "WinButton"));
         Do("tap Win", "tap Exit", "wait 3");
@@ -221,9 +223,14 @@ public class JobTests : AppTest
     [Fact]
     public void AdsShowOnPageOneAndTheEndPage()
     {
-        ReadToEnd();
+        StartAtCover();
+        Settings.Local.FBShareCount.Value = 1;
+        Do("tap Read Myself", "swipe left", "wait 1.5");
+        Assert.Equal(1, Count(Log.ToString(), "Ad shown: True"));
+        Do("swipe left", "wait 1.5");
+        Assert.Equal(1, Count(Log.ToString(), "Ad shown: True"));
+        Do("swipe left", "wait 1.5");
         Assert.Equal(2, Count(Log.ToString(), "Ad shown: True"));
-        Assert.Equal(2, Count(Log.ToString(), "ShowAdsByPageIndex-isShowed:True"));
     }
 
     [Fact]
