@@ -27,8 +27,6 @@ namespace UnityEngine
 
         public override int GetHashCode() { return base.GetHashCode(); }
 
-        public override string ToString() { return name; }
-
         public static void Destroy(Object obj) { Engine.DestroyLater(obj); }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -133,7 +131,6 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled = true;
     }
 
     public class MonoBehaviour : Behaviour

@@ -29,13 +29,8 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
         public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
+        /// <summary>Kept in bools, where the host reads them.</summary>
         public void SetBool(string name, bool value) { bools[name] = value; }
-
-        public bool GetBool(string name)
-        {
-            bool value;
-            return bools.TryGetValue(name, out value) && value;
-        }
     }
 
     /// <summary>Screen points map to a rectangle through the anchored positions of it and its parents (pivots at the centre).</summary>
