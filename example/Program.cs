@@ -79,7 +79,7 @@ public static class Host
     /// <summary>Presses the active button of that name, or else the one whose label reads so.</summary>
     static void Tap(string name)
     {
-        var button = Find<Button>(go => go.name == name) ?? Find<Button>(go => go.GetComponent<Button>() != null && Label(go.transform) == name);
+        var button = Find<Button>(go => go.name == name) ?? Find<Button>(go => Label(go.transform) == name);
         if (button == null) { Console.WriteLine("No button " + name); return; }
         var pointer = new PointerEventData();
         var down = button.GetComponent<IPointerDownHandler>();
