@@ -66,11 +66,15 @@ public static class Host
                 if (rest != "escape") { Console.WriteLine("key escape"); return; }
                 Engine.Press(KeyCode.Escape);
                 break;
+            case "focus":
+                Engine.Broadcast("OnApplicationFocus", false);
+                Engine.Broadcast("OnApplicationFocus", true);
+                break;
             case "wait":
                 Engine.Run(float.Parse(rest));
                 return;
             default:
-                Console.WriteLine("Commands: show, tap NAME, swipe left|right|up|down [LENGTH], touch X Y, type NAME TEXT, key escape, wait SECONDS, quit");
+                Console.WriteLine("Commands: show, tap NAME, swipe left|right|up|down [LENGTH], touch X Y, type NAME TEXT, key escape, focus, wait SECONDS, quit");
                 return;
         }
         Engine.Run(CommandWait);

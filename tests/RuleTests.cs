@@ -70,12 +70,10 @@ public class RuleTests : AppTest
             Assert.Subset(new[] { "A", "B", "C" }.ToHashSet(), names.ToHashSet());
         }
         Assert.Equal(1, Count(Log.ToString(), "lstData-count"));
-        Engine.Broadcast("OnApplicationFocus", true);
-        Do("wait 0.5");
+        Do("focus");
         Assert.Equal(1, Count(Log.ToString(), "lstData-count"));
         ExtendedPlayerPrefs.SetInt("key_loadAppPromoDataLastTime", Util.GetCurrentSecondTime() - 3601);
-        Engine.Broadcast("OnApplicationFocus", true);
-        Do("wait 0.5");
+        Do("focus");
         Assert.Equal(2, Count(Log.ToString(), "lstData-count"));
     }
 
