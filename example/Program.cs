@@ -1,6 +1,7 @@
 // The host's part: starts the scene, runs the frame loop and takes the user's commands from stdin,
 // one a line.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -50,12 +51,12 @@ public static class Host
             case "swipe":
                 EasyTouch.SwipeDirection direction;
                 if (words.Length < 2 || !Enum.TryParse(words[1], true, out direction)) { Console.WriteLine("swipe left|right|up|down [LENGTH]"); return; }
-                EasyTouch.Swipe(direction, words.Length > 2 ? float.Parse(words[2]) : 300);
+                EasyTouch.Swipe(direction, words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 300);
                 break;
             case "touch":
                 var book = UnityEngine.Object.FindObjectOfType(typeof(BookManager)) as BookManager;
                 if (book == null || words.Length < 3) { Console.WriteLine("No book to touch"); break; }
-                book.OnPointerDown(new PointerEventData { position = new Vector2(float.Parse(words[1]), float.Parse(words[2])) });
+                book.OnPointerDown(new PointerEventData { position = new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)) });
                 break;
             case "type":
                 var field = Find<InputField>(go => go.name == (words.Length > 1 ? words[1] : ""));
@@ -71,7 +72,7 @@ public static class Host
                 Engine.Broadcast("OnApplicationFocus", true);
                 break;
             case "wait":
-                Engine.Run(float.Parse(rest));
+                Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
                 return;
             default:
                 Console.WriteLine("Commands: show, tap NAME, swipe left|right|up|down [LENGTH], touch X Y, type NAME TEXT, key escape, focus, wait SECONDS, quit");

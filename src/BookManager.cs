@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -533,14 +534,14 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
         if (string.IsNullOrEmpty(_string))
             return null;
         List<Vector2> _list = new List<Vector2>();
-        // Format is "x,y/x,y/..."; e.g. "10,20/30,40" gives (10,20) and (30,40). float.Parse uses
-        // the current culture.
+        // Format is "x,y/x,y/..."; e.g. "10,20/30,40" gives (10,20) and (30,40). Numbers use a dot
+        // whatever the device's culture.
         string[] stringPositions = _string.Trim().Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0; i < stringPositions.Length; i++)
         {
             var stringPos = stringPositions[i].Trim().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            float x = float.Parse(stringPos[0]);
-            float y = float.Parse(stringPos[1]);
+            float x = float.Parse(stringPos[0], CultureInfo.InvariantCulture);
+            float y = float.Parse(stringPos[1], CultureInfo.InvariantCulture);
             _list.Add(new Vector2(x, y));
         }
         return _list;
@@ -555,8 +556,8 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
         for (int i = 0; i < stringDimensions.Length; i++)
         {
             var stringDim = stringDimensions[i].Trim().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-            float x = float.Parse(stringDim[0]);
-            float y = float.Parse(stringDim[1]);
+            float x = float.Parse(stringDim[0], CultureInfo.InvariantCulture);
+            float y = float.Parse(stringDim[1], CultureInfo.InvariantCulture);
             _list.Add(new Vector2(x, y));
         }
         return _list;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using System.Linq;
 using UnityEngine.UI;
@@ -118,7 +119,7 @@ public class PageLoader : MonoBehaviour
                     {
                         // A line is highlighted while the playback time lies strictly between its
                         // start and end seconds, e.g. 1.2 to 2.5.
-                        if (MyAudioSource.time > float.Parse(_subtitleList[i][0]) && MyAudioSource.time < float.Parse(_subtitleList[i][1]))
+                        if (MyAudioSource.time > float.Parse(_subtitleList[i][0], CultureInfo.InvariantCulture) && MyAudioSource.time < float.Parse(_subtitleList[i][1], CultureInfo.InvariantCulture))
                         {
                             Highlight(_partIndex, _subtitleList[i][2], i);
                         }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -71,15 +72,22 @@ public class JobTests : AppTest
     [Fact]
     public void ReadForMeHighlightsEachItemsWordsInTurn()
     {
-        StartAtCover();
-        Do("tap Read to Me", "wait 0.8");
-        Assert.Contains("Sound: page_1_audio_0", Log.ToString());
-        Assert.Contains("<color='yellow'>Once </color><color='white'>upon </color>", Screen);
-        Do("wait 0.5");
-        Assert.Contains("<color='white'>Once </color><color='yellow'>upon </color>", Screen);
-        Do("wait 2.0");
-        Assert.Contains("Sound: page_1_audio_1", Log.ToString());
-        Assert.Contains("<color='orange'>was </color>", Screen);
+        // The timings are written with a dot; a device whose decimal separator is a comma reads them the same.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            StartAtCover();
+            Do("tap Read to Me", "wait 0.8");
+            Assert.Contains("Sound: page_1_audio_0", Log.ToString());
+            Assert.Contains("<color='yellow'>Once </color><color='white'>upon </color>", Screen);
+            Do("wait 0.5");
+            Assert.Contains("<color='white'>Once </color><color='yellow'>upon </color>", Screen);
+            Do("wait 2.0");
+            Assert.Contains("Sound: page_1_audio_1", Log.ToString());
+            Assert.Contains("<color='orange'>was </color>", Screen);
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]
