@@ -164,7 +164,7 @@ public class ControlCenter : MonoBehaviour
         yield return StartCoroutine(LanguageManager.Instance.IEInit());
 
         // Exit state
-        yield return StartCoroutine(IEExitState(BookHolder));
+        yield return StartCoroutine(IEExitState(InitiatorHolder));
 
         // Change state
         _currentState = ControlCenterState.Book;

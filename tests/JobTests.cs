@@ -14,6 +14,7 @@ public class JobTests : AppTest
         Assert.Contains("Control Center state Initiator", Log.ToString());
         Assert.Contains("Control Center state Book", Log.ToString());
         Assert.Contains("Mask alpha=0", Screen);
+        Assert.DoesNotContain("InitiatorHolder", Screen);
     }
 
     [Fact]
