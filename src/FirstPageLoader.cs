@@ -80,23 +80,27 @@ public class FirstPageLoader : MonoBehaviour
                     CoverImage.SetNativeSize();
                 }
 
-                // Listeners are added on each IEInit call, so re-enabling the cover stacks
-                // duplicate listeners on these buttons.
+                // IEInit runs again on every re-enable, so the listeners are cleared first and
+                // each click fires once.
+                AutoPlayButton.onClick.RemoveAllListeners();
                 AutoPlayButton.onClick.AddListener(() =>
                 {
                     NarrationManager.Instance.CurrentState = NarrationManager.NarrationState.AutoPlay;
                 });
 
+                ReadForMeButton.onClick.RemoveAllListeners();
                 ReadForMeButton.onClick.AddListener(() =>
                 {
                     NarrationManager.Instance.CurrentState = NarrationManager.NarrationState.ReadForMe;
                 });
 
+                ReadMyselfButton.onClick.RemoveAllListeners();
                 ReadMyselfButton.onClick.AddListener(() =>
                 {
                     NarrationManager.Instance.CurrentState = NarrationManager.NarrationState.ReadMySelf;
                 });
 
+                CoverButton.onClick.RemoveAllListeners();
                 CoverButton.onClick.AddListener(() =>
                 {
                     BookManager.Instance.ReadTitle();

@@ -224,6 +224,9 @@ public class JobTests : AppTest
         StartAtCover();
         Do("tap Read Myself", "tap BackButton", "wait 1");
         Assert.Contains("CoverImage", Screen);
+        TakeLog();
+        Do("tap CoverButton");
+        Assert.Equal(1, Count(TakeLog(), "Sound: content_title"));
         Do("tap Read to Me", "key escape", "wait 1");
         Assert.Contains("CoverImage", Screen);
         Assert.False(Engine.QuitRequested);
