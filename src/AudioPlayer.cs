@@ -81,9 +81,10 @@ public class AudioPlayer : MonoBehaviour
 
 	public void PlayBackward()
 	{
-		// A negative pitch plays in reverse, so playback starts at the clip's end.
+		// A negative pitch plays in reverse, so playback starts just before the clip's end (a seek
+		// to the length itself is out of range).
 		GetComponent<AudioSource>().pitch = -1f;
-		GetComponent<AudioSource>().time = GetComponent<AudioSource>().clip.length;
+		GetComponent<AudioSource>().time = GetComponent<AudioSource>().clip.length - 0.01f;
 		GetComponent<AudioSource>().Play();
 		StartCoroutine(IEPlay());
 	}
