@@ -106,7 +106,7 @@ public class ControlCenter : MonoBehaviour
     {
         _lastState = _currentState;
         _currentState = _previousStates[_previousStates.Count - 1];
-        _previousStates.Remove(_previousStates[_previousStates.Count - 1]);
+        _previousStates.RemoveAt(_previousStates.Count - 1);
     }
 
     public void RestartState()
