@@ -205,7 +205,7 @@ public class PageLoader : MonoBehaviour
         for (int i = 0; i < subTextNormalColor.Length; i++)
         {
             //change color of text appearing
-            subTextNormalColor[i] = "<color='white'>" + Fit(subTextNormalColor[i]) + "</color>";
+            subTextNormalColor[i] = "<color='" + TextNornalColors[_partIndex] + "'>" + Fit(subTextNormalColor[i]) + "</color>";
 
             parseText += subTextNormalColor[i];
         }
@@ -234,7 +234,7 @@ public class PageLoader : MonoBehaviour
             else
             {
                 //change color of text appearing
-                subTextHightLight[i] = "<color='white'>" + Fit(subTextHightLight[i]) + "</color>";
+                subTextHightLight[i] = "<color='" + TextNornalColors[_partIndex] + "'>" + Fit(subTextHightLight[i]) + "</color>";
             }
             parseText += subTextHightLight[i];
         }
