@@ -203,7 +203,7 @@ public class LastPageLoader : MonoBehaviour
         yield return www;
 
         // If the icon fails to download the button stays hidden and only the error is logged.
-        if (www.texture != null)
+        if (www.error == null && www.texture != null)
         {
             // Expects the icon Image as the first child and the name Text as that child's first
             // child.
