@@ -5,6 +5,6 @@ public class AppUtil
     /// </summary>
     public static bool IsReleased()
     {
-        return (bool)Settings.IsReleased.Value;
+        return Settings.IsReleased.Value;
     }
 }

@@ -36,10 +36,10 @@ public class AudioManager : MonoBehaviour
 
 	public void ToggleSound()
 	{
-		// The setting holds an object, so it is cast to bool. AudioListener.volume is global, so
-		// sounds that are already playing are muted or restored at once.
-		Settings.Local.IsSoundOn.Value = !(bool)Settings.Local.IsSoundOn.Value;
-		if ((bool)Settings.Local.IsSoundOn.Value) {
+		// AudioListener.volume is global, so sounds that are already playing are muted or restored
+		// at once.
+		Settings.Local.IsSoundOn.Value = !Settings.Local.IsSoundOn.Value;
+		if (Settings.Local.IsSoundOn.Value) {
 			Settings.Local.SoundVolume.Value = 1;
 			AudioListener.volume = 1;
 		} else {
@@ -51,11 +51,11 @@ public class AudioManager : MonoBehaviour
 	public void PlaySound(AudioClip _clip, bool _isBackward)
 	{
 		if (_clip == null) return;
-		if (!(bool)Settings.Local.IsSoundOn.Value) return;
+		if (!Settings.Local.IsSoundOn.Value) return;
 
 		// Each sound gets its own player object. AudioPlayer destroys it when the clip ends,
 		// because sound players never loop.
-		GameObject audio = Instantiate(AudioPlayerPrefab) as GameObject;
+		GameObject audio = Instantiate(AudioPlayerPrefab);
 		audio.name = _clip.name;
 		audio.transform.SetParent(this.transform, false);
 
@@ -72,9 +72,9 @@ public class AudioManager : MonoBehaviour
 
 	public void ToggleMusic()
 	{
-		Settings.Local.IsMusicOn.Value = !(bool)Settings.Local.IsMusicOn.Value;
+		Settings.Local.IsMusicOn.Value = !Settings.Local.IsMusicOn.Value;
 
-		if ((bool)Settings.Local.IsMusicOn.Value) {
+		if (Settings.Local.IsMusicOn.Value) {
 			Settings.Local.MusicVolume.Value = 1;
 		} else {
 			Settings.Local.MusicVolume.Value = 0;

@@ -31,12 +31,12 @@ public class AudioPlayer : MonoBehaviour
 		// current value. If that setting is off, nothing starts.
 		switch (audioPlayerType) {
 			case AudioPlayerType.Music:
-			if (!(bool)Settings.Local.IsMusicOn.Value) return;
-			GetComponent<AudioSource>().volume = (float)Settings.Local.MusicVolume.Value;
+			if (!Settings.Local.IsMusicOn.Value) return;
+			GetComponent<AudioSource>().volume = Settings.Local.MusicVolume.Value;
 			break;
 			case AudioPlayerType.Sound:
-			if (!(bool)Settings.Local.IsSoundOn.Value) return;
-			GetComponent<AudioSource>().volume = (float)Settings.Local.SoundVolume.Value;
+			if (!Settings.Local.IsSoundOn.Value) return;
+			GetComponent<AudioSource>().volume = Settings.Local.SoundVolume.Value;
 			break;
 		}
 

@@ -54,7 +54,7 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
     {
         _myRectTransform = transform.GetComponent<RectTransform>();
         HasAudio = ControlCenter.Instance.CurrentBook.has_audio;
-        (PageHolder).gameObject.SetActive(true);
+        PageHolder.gameObject.SetActive(true);
     }
 
     public void OnPointerDown(PointerEventData eventData)
@@ -62,7 +62,7 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
         Vector2 localPoint = Vector2.zero;
         if (RectTransformUtility.ScreenPointToLocalPointInRectangle(_myRectTransform, eventData.position, eventData.pressEventCamera, out localPoint))
         {
-            var go = (GameObject)Instantiate(PrefabPool.Instance.CFX);
+            var go = Instantiate(PrefabPool.Instance.CFX);
             var rectTran = go.AddComponent<RectTransform>();
             rectTran.SetParent(transform);
             rectTran.anchoredPosition = localPoint;
@@ -208,7 +208,7 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
     //------------------Book Logic
     private PageLoader LoadPage(PageInfo pageInfo, Transform parent)
     {
-        var newPage = (GameObject)Instantiate(PrefabPool.Instance.Page);
+        var newPage = Instantiate(PrefabPool.Instance.Page);
         var myRectTransform = newPage.GetComponent<RectTransform>();
         newPage.transform.SetParent(parent, false);
         newPage.name = pageInfo.key;
@@ -434,7 +434,7 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
             FirstPageHolder.GetChild(0).gameObject.SetActive(true);
             yield break;
         }
-        var firstPage = (GameObject)Instantiate(PrefabPool.Instance.FirstPage);
+        var firstPage = Instantiate(PrefabPool.Instance.FirstPage);
         firstPage.transform.SetParent(FirstPageHolder, false);
         firstPage.name = "FirstPage";
 
@@ -449,7 +449,7 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
             parent.GetChild(0).gameObject.SetActive(true);
             yield break;
         }
-        var lastPage = (GameObject)Instantiate(PrefabPool.Instance.LastPage);
+        var lastPage = Instantiate(PrefabPool.Instance.LastPage);
         lastPage.transform.SetParent(parent, false);
         lastPage.name = "LastPage";
     }
@@ -457,7 +457,7 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
     private bool IsReadingPercentEnough()
     {
         // Example: at index 6 of 10 pages the ratio is 0.6, compared against the share threshold.
-        float readedPercent = (float)CurrentIndex / (float)MaxIndex;
+        float readedPercent = (float)CurrentIndex / MaxIndex;
         if (readedPercent >= Settings.ReadingPercentageToShare.Value)
             return true;
         return false;
@@ -474,7 +474,7 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
             yield break;
 
         // Only a reader who has never shared is asked; any earlier share skips the popup.
-        int count = (int)Settings.Local.FBShareCount.Value;
+        int count = Settings.Local.FBShareCount.Value;
         if (count > 0)
             yield break;
 
@@ -485,7 +485,7 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
 
         // Waits until the share counter changes, i.e. a share was recorded; turning stays blocked
         // until then.
-        while ((int)Settings.Local.FBShareCount.Value == count)
+        while (Settings.Local.FBShareCount.Value == count)
         {
             yield return null;
         }

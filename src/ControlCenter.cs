@@ -189,7 +189,7 @@ public class ControlCenter : MonoBehaviour
         yield return StartCoroutine(IEEnterState());
         
         // Page Guide
-        if (!(bool)Settings.Local.IsPageGuided.Value) {
+        if (!Settings.Local.IsPageGuided.Value) {
             // The guide shows until IsPageGuided is set. The wait ends when GuideLoader destroys
             // itself, since a destroyed object compares equal to null.
             OverlayManager.Instance.MyGuideLoader.gameObject.SetActive(true);
@@ -202,7 +202,7 @@ public class ControlCenter : MonoBehaviour
         }
 
         // Init
-        var bookObj = Instantiate(PrefabPool.Instance.Book) as GameObject;
+        var bookObj = Instantiate(PrefabPool.Instance.Book);
         bookObj.transform.SetParent(BookHolder, false);
         
         NarrationManager narrationManager = bookObj.GetComponent<NarrationManager>();
@@ -314,11 +314,11 @@ public class ControlCenter : MonoBehaviour
     {
         string url = string.Empty;
         if (Application.platform == RuntimePlatform.Android) {
-            url = (string)Settings.AndroidUrl.Value;
+            url = Settings.AndroidUrl.Value;
         } else if (Application.platform == RuntimePlatform.IPhonePlayer) {
-            url = (string)Settings.IOSUrl.Value;
+            url = Settings.IOSUrl.Value;
         } else {
-            url = (string)ServiceManager.BaseSettings.PublicDomain.Value;
+            url = ServiceManager.BaseSettings.PublicDomain.Value;
         }
         return url;
     }
@@ -328,9 +328,9 @@ public class ControlCenter : MonoBehaviour
     //////////////////////////
     void CheckAppDeprecated()
     {
-        if ((bool)Settings.AppDeprecated.Value) {
+        if (Settings.AppDeprecated.Value) {
             string title = "Warring";
-            string msg = Settings.AppDeprecatedMessage.Value.ToString();
+            string msg = Settings.AppDeprecatedMessage.Value;
             // The callback is named by string and sent to this GameObject's name, so renaming
             // either one breaks it.
             NativeUtil.ShowDialog(title, msg, "OK", "AppDeprecatedCallback", this.name);
@@ -339,9 +339,9 @@ public class ControlCenter : MonoBehaviour
 
     void AppDeprecatedCallback()
     {
-        string url = Settings.AppDeprecatedUrl.Value.ToString();
-        if (url != null && !url.ToString().Equals(string.Empty)) {
-            Application.OpenURL(url.ToString());
+        string url = Settings.AppDeprecatedUrl.Value;
+        if (url != null && !url.Equals(string.Empty)) {
+            Application.OpenURL(url);
         }
     }
 }

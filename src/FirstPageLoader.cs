@@ -126,7 +126,7 @@ public class FirstPageLoader : MonoBehaviour
     {
         // Takes the count before sharing; a higher value after the callback means the share went
         // through.
-        int count = (int)Settings.Local.FBShareCount.Value;
+        int count = Settings.Local.FBShareCount.Value;
         FBController.Instance.ShareUrl(LorrevikUtil.GetFBSharingUrl(ControlCenter.Instance.CurrentBook.uuid), true);
 
         while (!FBController.Instance.IsCallBackReceived)
@@ -135,7 +135,7 @@ public class FirstPageLoader : MonoBehaviour
         }
 
         // The thank you popup appears only for a completed share, not a cancel or error.
-        if ((int)Settings.Local.FBShareCount.Value > count)
+        if (Settings.Local.FBShareCount.Value > count)
         {
             PopupUtil.LoadPopupThankYouAfterSharing();
         }

@@ -26,7 +26,7 @@ public class LanguageManager : MonoBehaviour
         LanguageTypeList = GetLanguageTypeListFromRawData(rawTypeData.text);
         // Until the reader picks a language, the selection is the default language; with several
         // defaults the last one wins.
-        if (!(bool)Settings.Local.IsLanguageSelected.Value)
+        if (!Settings.Local.IsLanguageSelected.Value)
         {
             foreach (var item in LanguageTypeList)
             {
@@ -39,7 +39,7 @@ public class LanguageManager : MonoBehaviour
 
         // The strings file is chosen by language name, e.g. a language named "en" loads
         // Language/language-data-en.
-        TextAsset rawData = Resources.Load<TextAsset>("Language/language-data-" + (string) Settings.Local.SelectedLanguage.Value);
+        TextAsset rawData = Resources.Load<TextAsset>("Language/language-data-" + Settings.Local.SelectedLanguage.Value);
         Debug.Log("Language data: " + rawData.text);
         SelectedLanguageData = GetLanguageFromRawData(rawData.text);
         yield return null;

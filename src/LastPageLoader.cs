@@ -58,9 +58,9 @@ public class LastPageLoader : MonoBehaviour
 
             // A stored address replaces the prompt so a returning reader sees what they already
             // gave.
-            if (!string.IsNullOrEmpty((string)UserData.Email.Value))
+            if (!string.IsNullOrEmpty(UserData.Email.Value))
             {
-                EmailPlaceholderText.text = (string)UserData.Email.Value;
+                EmailPlaceholderText.text = UserData.Email.Value;
             }
             else
             {
@@ -120,7 +120,7 @@ public class LastPageLoader : MonoBehaviour
     {
         // The count is read before sharing; a thank-you shows only if the share callback raised
         // it.
-        int count = (int) Settings.Local.FBShareCount.Value;
+        int count = Settings.Local.FBShareCount.Value;
 
         FBController.Instance.ShareUrl(LorrevikUtil.GetFBSharingUrl(ControlCenter.Instance.CurrentBook.uuid), true);
 
@@ -131,7 +131,7 @@ public class LastPageLoader : MonoBehaviour
             yield return null;
         }
 
-        if ((int) Settings.Local.FBShareCount.Value > count)
+        if (Settings.Local.FBShareCount.Value > count)
         {
             PopupUtil.LoadPopupThankYouAfterSharing();
         }
@@ -179,11 +179,11 @@ public class LastPageLoader : MonoBehaviour
 
         if (Application.platform == RuntimePlatform.Android)
         {
-            url = (string) Settings.AndroidUrl.Value;
+            url = Settings.AndroidUrl.Value;
         }
         else
         {
-            url = (string) Settings.IOSUrl.Value;
+            url = Settings.IOSUrl.Value;
         }
 
         PromoMain.onClick.AddListener(() =>
@@ -320,7 +320,7 @@ public class LastPageLoader : MonoBehaviour
     {
         // Reloads when nothing is cached or the last successful load is older than the sync
         // interval, in seconds.
-        bool condition1 = promoData.Equals(string.Empty) || (Util.GetCurrentSecondTime() - loadPromoDataLastTime) > (int) CrossPromoPopup.CrossPromoSettings.SyncPromoteDataInterval.Value;
+        bool condition1 = promoData.Equals(string.Empty) || (Util.GetCurrentSecondTime() - loadPromoDataLastTime) > CrossPromoPopup.CrossPromoSettings.SyncPromoteDataInterval.Value;
 
         if (condition1)
         {

@@ -56,7 +56,7 @@ public class LorrevikUtil
 
         string second = GetDeviceUUID().Substring(0, 8);
 
-        string url = (string)ServiceManager.BaseSettings.PublicDomain.Value + "/s/" + first + "-" + second;
+        string url = ServiceManager.BaseSettings.PublicDomain.Value + "/s/" + first + "-" + second;
 
         Debug.Log(url);
 
@@ -68,7 +68,7 @@ public class LorrevikUtil
     {
         //Setting local device uuid
 
-        string devicdUUID = (string)Settings.Local.DeviceUUID.Value;
+        string devicdUUID = Settings.Local.DeviceUUID.Value;
 
         // A stored ID shorter than 36 characters, a full GUID string, is replaced with a new one
         // and saved.

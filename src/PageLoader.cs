@@ -145,7 +145,7 @@ public class PageLoader : MonoBehaviour
         }
 
         // The pause after reading applies in every mode, including modes that play nothing.
-        yield return new WaitForSeconds((float)Settings.Local.PageRestTimeAfterReading.Value);
+        yield return new WaitForSeconds(Settings.Local.PageRestTimeAfterReading.Value);
     }
 
     public void Stop()
@@ -166,8 +166,8 @@ public class PageLoader : MonoBehaviour
         // 0.05 s each.
         while (BgImage.fillAmount > 0)
         {
-            BgImage.fillAmount -= ((float)Settings.Local.PageTurnSpeed.Value);
-            yield return new WaitForSeconds(((float)Settings.Local.PageTurnSpeed.Value));
+            BgImage.fillAmount -= Settings.Local.PageTurnSpeed.Value;
+            yield return new WaitForSeconds(Settings.Local.PageTurnSpeed.Value);
         }
         // Clamps overshoot below zero from the last subtraction.
         BgImage.fillAmount = 0;
@@ -179,8 +179,8 @@ public class PageLoader : MonoBehaviour
         HideSubText();
         while (BgImage.fillAmount > 0)
         {
-            BgImage.fillAmount -= ((float)Settings.Local.PageTurnSpeed.Value);
-            yield return new WaitForSeconds(((float)Settings.Local.PageTurnSpeed.Value));
+            BgImage.fillAmount -= Settings.Local.PageTurnSpeed.Value;
+            yield return new WaitForSeconds(Settings.Local.PageTurnSpeed.Value);
         }
         BgImage.fillAmount = 0;
     }
@@ -294,7 +294,7 @@ public class PageLoader : MonoBehaviour
     #region Create Text and Init SubtitleList
     private void CreateText(int pageIndex)
     {
-        GameObject pageText = Instantiate(PrefabPool.Instance.PageText) as GameObject;
+        GameObject pageText = Instantiate(PrefabPool.Instance.PageText);
         pageText.transform.SetParent(NarrationPlaceHolder, false);
 
         RectTransform rect = pageText.GetComponent<RectTransform>();

@@ -22,7 +22,7 @@ public class PopupLanguageLoader : PopupLoader
 	{
 		// Creates one item per frame. The title is set only after all items exist.
 		foreach(var item in LanguageManager.Instance.LanguageTypeList) {
-			var go = Instantiate(PrefabPool.Instance.PopupLanguageItem) as GameObject;
+			var go = Instantiate(PrefabPool.Instance.PopupLanguageItem);
 			go.transform.SetParent(ScrollContent, false);
 			var loader = go.GetComponent<PopupLanguageItemLoader>();
 			loader.MyText.text = item.LocalName;

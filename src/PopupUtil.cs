@@ -43,7 +43,7 @@ public class PopupUtil
 
     private static GameObject LoadPopup(GameObject prefab)
     {
-        var popup = Object.Instantiate(prefab) as GameObject;
+        var popup = Object.Instantiate(prefab);
         popup.transform.SetParent(OverlayManager.Instance.PopupHolder, false);
         return popup;
     }
