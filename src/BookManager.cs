@@ -237,8 +237,8 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
                 loader.Positions = GetAASPositions(pageInfo.aas_position);
                 loader.Dimensions = GetAASDimensions(pageInfo.aas_dimension);
                 loader.FontSize = pageInfo.aas_font_size;
-                loader.TextNornalColors = GetAASTextNormalColors(pageInfo.aas_text_normalcolor);
-                loader.TextHighLightColor = GetAASTextHighlightColors(pageInfo.aas_text_highlightcolor);
+                loader.TextNormalColors = GetAASTextNormalColors(pageInfo.aas_text_normalcolor);
+                loader.TextHighlightColors = GetAASTextHighlightColors(pageInfo.aas_text_highlightcolor);
             }
         }
 
@@ -341,7 +341,7 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
             NextPage.GetChild(0).GetComponent<LastPageLoader>().FadeIn();
         }
 
-        yield return StartCoroutine(CurrentPage.GetChild(0).GetComponent<PageLoader>().IETurnLeftToright());
+        yield return StartCoroutine(CurrentPage.GetChild(0).GetComponent<PageLoader>().IETurnLeftToRight());
 
         CurrentIndex++;
         ShowAdsByPageIndex(CurrentIndex, MaxIndex);
@@ -457,8 +457,8 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
     private bool IsReadingPercentEnough()
     {
         // Example: at index 6 of 10 pages the ratio is 0.6, compared against the share threshold.
-        float readedPercent = (float)CurrentIndex / MaxIndex;
-        if (readedPercent >= Settings.ReadingPercentageToShare.Value)
+        float readPercent = (float)CurrentIndex / MaxIndex;
+        if (readPercent >= Settings.ReadingPercentageToShare.Value)
             return true;
         return false;
     }
@@ -503,10 +503,10 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
 
     #region --- AAS
 
-    private List<AudioClip> GetAASAudioClips(int pageCount, string _key)
+    private List<AudioClip> GetAASAudioClips(int itemCount, string _key)
     {
         List<AudioClip> _list = new List<AudioClip>();
-        for (int i = 0; i < pageCount; i++)
+        for (int i = 0; i < itemCount; i++)
         {
             // Missing clips are skipped, so list positions may not match item numbers when files
             // are absent.
@@ -569,10 +569,10 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
             return null;
         List<String> _list = new List<String>();
         // Colors are kept as raw strings separated by '/', one per item.
-        string[] stringDimensions = _string.Trim().Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-        for (int i = 0; i < stringDimensions.Length; i++)
+        string[] stringColors = _string.Trim().Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+        for (int i = 0; i < stringColors.Length; i++)
         {
-            _list.Add(stringDimensions[i]);
+            _list.Add(stringColors[i]);
         }
         return _list;
     }
@@ -582,10 +582,10 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
         if (string.IsNullOrEmpty(_string))
             return null;
         List<String> _list = new List<String>();
-        string[] stringDimensions = _string.Trim().Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-        for (int i = 0; i < stringDimensions.Length; i++)
+        string[] stringColors = _string.Trim().Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+        for (int i = 0; i < stringColors.Length; i++)
         {
-            _list.Add(stringDimensions[i]);
+            _list.Add(stringColors[i]);
         }
         return _list;
     }

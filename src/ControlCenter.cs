@@ -324,7 +324,7 @@ public class ControlCenter : MonoBehaviour
     }
 
     //////////////////////////
-    /// Genreic handling UI
+    /// Generic handling UI
     //////////////////////////
     void CheckAppDeprecated()
     {

@@ -10,7 +10,6 @@ public class LastPageLoader : MonoBehaviour
 {
     /// <summary>
     /// Canvas Group
-
     /// </summary>
     public CanvasGroup CanvasGroup;
     public Transform Top;
@@ -282,10 +281,10 @@ public class LastPageLoader : MonoBehaviour
 
         if (!promoData.Equals(string.Empty))
         {
-            bool flag = true;
-            ArrayList arrayListData = (ArrayList) JSON.JsonDecode(promoData, ref flag);
+            bool isDecoded = true;
+            ArrayList arrayListData = (ArrayList) JSON.JsonDecode(promoData, ref isDecoded);
 
-            if (flag)
+            if (isDecoded)
             {
                 int count = 2;
 
@@ -320,9 +319,9 @@ public class LastPageLoader : MonoBehaviour
     {
         // Reloads when nothing is cached or the last successful load is older than the sync
         // interval, in seconds.
-        bool condition1 = promoData.Equals(string.Empty) || (Util.GetCurrentSecondTime() - loadPromoDataLastTime) > CrossPromoPopup.CrossPromoSettings.SyncPromoteDataInterval.Value;
+        bool isReloadDue = promoData.Equals(string.Empty) || (Util.GetCurrentSecondTime() - loadPromoDataLastTime) > CrossPromoPopup.CrossPromoSettings.SyncPromoteDataInterval.Value;
 
-        if (condition1)
+        if (isReloadDue)
         {
             // Started by name so it can be found by the string-based coroutine API; delay is zero.
             StartCoroutine("IeLoadData", 0);
@@ -345,10 +344,10 @@ public class LastPageLoader : MonoBehaviour
 
         if (www.error == null)
         {
-            bool flag = false;
-            Hashtable hashData = (Hashtable) JSON.JsonDecode(www.text, ref flag);
+            bool isDecoded = false;
+            Hashtable hashData = (Hashtable) JSON.JsonDecode(www.text, ref isDecoded);
 
-            if (flag && hashData.ContainsKey("results"))
+            if (isDecoded && hashData.ContainsKey("results"))
             {
                 ArrayList lstData = (ArrayList) hashData["results"];
                 print("lstData-count:"+lstData.Count);
@@ -384,9 +383,9 @@ public class LastPageLoader : MonoBehaviour
                         {
                             // An Active flag that is present must be a bool; entries without it
                             // are kept.
-                            bool val = (bool) item["Active"];
+                            bool isActive = (bool) item["Active"];
 
-                            if (val == false)
+                            if (isActive == false)
                             {
                                 lstData.RemoveAt(index);
                             }

@@ -68,16 +68,16 @@ public class LorrevikUtil
     {
         //Setting local device uuid
 
-        string devicdUUID = Settings.Local.DeviceUUID.Value;
+        string deviceUUID = Settings.Local.DeviceUUID.Value;
 
         // A stored ID shorter than 36 characters, a full GUID string, is replaced with a new one
         // and saved.
-        if (devicdUUID.Trim().Length < 36)
+        if (deviceUUID.Trim().Length < 36)
         {
-            devicdUUID = System.Guid.NewGuid().ToString().ToLower();
-            Settings.Local.DeviceUUID.Value = devicdUUID;
+            deviceUUID = System.Guid.NewGuid().ToString().ToLower();
+            Settings.Local.DeviceUUID.Value = deviceUUID;
         }
 
-        return devicdUUID;
+        return deviceUUID;
     }
 }

@@ -100,14 +100,14 @@ public class NarrationManager : MonoBehaviour
         BookManager.Instance.CurrentPageLoader.HideSubText();
         OverlayManager.Instance.BackButton.gameObject.SetActive(false);
         IsInit = true;
-        bool flag = true;
+        bool shouldReadTitle = true;
         // Page turning stays locked while on the title, until a reading mode is chosen.
         while (_currentState == NarrationState.Undecided)
         {
-            if (flag)
+            if (shouldReadTitle)
             {
                 BookManager.Instance.ReadTitle();
-                flag = false;
+                shouldReadTitle = false;
             }
 
             BookManager.Instance.CanTurnPage = false;

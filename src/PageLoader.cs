@@ -38,9 +38,9 @@ public class PageLoader : MonoBehaviour
 
     public List<Vector2> Dimensions { get; set; }
 
-    public List<string> TextNornalColors { get; set; }
+    public List<string> TextNormalColors { get; set; }
 
-    public List<string> TextHighLightColor { get; set; }
+    public List<string> TextHighlightColors { get; set; }
 
     public int FontSize { get; set; }
 
@@ -158,7 +158,7 @@ public class PageLoader : MonoBehaviour
         MyAudioSource.time = 0;
     }
 
-    public IEnumerator IETurnLeftToright()
+    public IEnumerator IETurnLeftToRight()
     {
         BgImage.fillClockwise = true;
         HideSubText();
@@ -205,7 +205,7 @@ public class PageLoader : MonoBehaviour
         for (int i = 0; i < subTextNormalColor.Length; i++)
         {
             //change color of text appearing
-            subTextNormalColor[i] = "<color='" + TextNornalColors[_partIndex] + "'>" + Fit(subTextNormalColor[i]) + "</color>";
+            subTextNormalColor[i] = "<color='" + TextNormalColors[_partIndex] + "'>" + Fit(subTextNormalColor[i]) + "</color>";
 
             parseText += subTextNormalColor[i];
         }
@@ -220,23 +220,23 @@ public class PageLoader : MonoBehaviour
 
     private void Highlight(int _partIndex, string _subText, int _index)
     {
-        string[] subTextHightLight = (string[])_subtitleList_text[_partIndex].Clone();
+        string[] subTextHighlight = (string[])_subtitleList_text[_partIndex].Clone();
         string parseText = string.Empty;
-        for (int i = 0; i < subTextHightLight.Length; i++)
+        for (int i = 0; i < subTextHighlight.Length; i++)
         {
             // Both text and index must match so a repeated word highlights only at the current
             // position.
-            if (_subText == subTextHightLight[i] && i == _index)
+            if (_subText == subTextHighlight[i] && i == _index)
             {
                 //change color of text highlight
-                subTextHightLight[i] = "<color='" + TextHighLightColor[_partIndex] + "'>" + Fit(subTextHightLight[i]) + "</color>";
+                subTextHighlight[i] = "<color='" + TextHighlightColors[_partIndex] + "'>" + Fit(subTextHighlight[i]) + "</color>";
             }
             else
             {
                 //change color of text appearing
-                subTextHightLight[i] = "<color='" + TextNornalColors[_partIndex] + "'>" + Fit(subTextHightLight[i]) + "</color>";
+                subTextHighlight[i] = "<color='" + TextNormalColors[_partIndex] + "'>" + Fit(subTextHighlight[i]) + "</color>";
             }
-            parseText += subTextHightLight[i];
+            parseText += subTextHighlight[i];
         }
         RenderText(_partIndex, parseText);
     }
@@ -292,14 +292,14 @@ public class PageLoader : MonoBehaviour
     }
 
     #region Create Text and Init SubtitleList
-    private void CreateText(int pageIndex)
+    private void CreateText(int itemIndex)
     {
         GameObject pageText = Instantiate(PrefabPool.Instance.PageText);
         pageText.transform.SetParent(NarrationPlaceHolder, false);
 
         RectTransform rect = pageText.GetComponent<RectTransform>();
-        rect.anchoredPosition = Positions[pageIndex];
-        rect.sizeDelta = Dimensions[pageIndex];
+        rect.anchoredPosition = Positions[itemIndex];
+        rect.sizeDelta = Dimensions[itemIndex];
 
         Text myText = rect.transform.Find("Text").GetComponent<Text>();
         myText.fontSize = FontSize;
