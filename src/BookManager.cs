@@ -388,7 +388,7 @@ public class BookManager : MonoBehaviour, IPointerDownHandler
         var loader = CurrentPage.GetChild(0).GetComponent<PageLoader>();
         if (loader != null)
         {
-            yield return StartCoroutine(CurrentPage.GetChild(0).GetComponent<PageLoader>().IETurnRightToLeft());
+            yield return StartCoroutine(loader.IETurnRightToLeft());
         }
         else
         {

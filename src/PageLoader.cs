@@ -320,8 +320,7 @@ public class PageLoader : MonoBehaviour
 
         for (int i = 0; i < tempText.Length; i++)
         {
-            string textByLine = tempText[i];
-            string[] subtitleSplit = textByLine.Split(new string[] { "\t" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] subtitleSplit = tempText[i].Split(new string[] { "\t" }, StringSplitOptions.RemoveEmptyEntries);
             // Each line needs at least three tab-separated fields; empty fields are removed first.
             subText[i] = subtitleSplit[2];
             _subtitleList.Add(subtitleSplit);
